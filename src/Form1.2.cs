@@ -16,6 +16,10 @@ namespace PointLaserUserSoftware
 {
     public partial class Form1 : Form
 {
+        private readonly object _queryLock = new object();
+        private bool _isQueryInProgress;
+        private DateTime _lastQueryTime;
+
         /// <summary>
         /// Scans addresses 1 to 8, adding one SensorControl per address on a background thread. If
         /// ShowLink is not set, it then runs the status check from the first control. Only one scan

@@ -334,8 +334,6 @@ namespace PointLaserUserSoftware
         private void uiButton8_Click(object sender, EventArgs e)
         {
            
-            // EPPlus requires the license context to be set before an ExcelPackage is created.
-            ExcelPackage.LicenseContext = OfficeOpenXml.LicenseContext.Commercial;
             using (ExcelPackage pck = new ExcelPackage())
             {
               
