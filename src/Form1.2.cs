@@ -753,8 +753,7 @@ namespace PointLaserUserSoftware
                     resByte[a] = b;
                 }
             }));
-            // Unlike the other queries, the value is taken from index 4.
-            var y = resByte[4];
+            var y = resByte[6];
 
             int res = y switch
             {
@@ -788,8 +787,8 @@ namespace PointLaserUserSoftware
                 }
             }));
 
-            // The reply is read from the port but not parsed; the result is always 0.
-            int res = 0;
+            // Byte 6 holds the delay's index in TIMERBox's nine entries.
+            int res = resByte[6] <= 0x08 ? resByte[6] : 0;
             return res;
         }
         private int handleQueryXsmsParam(int id)

@@ -254,6 +254,7 @@ namespace PointLaserUserSoftware
             {
                 return false;
             }
+            IPBox.IntValue = sensorsetId;
 
             // Invoke runs the block on the UI thread and waits for it to finish, so the boxes are
             // filled before true is returned. Each handleQuery call below does its own serial
@@ -348,8 +349,8 @@ namespace PointLaserUserSoftware
             {
                 return;
             }
-            // Unlike the overload that takes an id, this one takes the id from IPBox. It also
-            // clears every setting box when the sensor does not respond.
+            // Like the overload that takes an id, this one puts the id into IPBox. Unlike it, this
+            // one clears every setting box when the sensor does not respond.
             IPBox.IntValue = Convert.ToInt32(CurrentSensorContorl.SensorSet.id);
 
             var sensorStatus = checkSensorStatusById((byte)IPBox.IntValue);
