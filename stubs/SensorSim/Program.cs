@@ -1,7 +1,7 @@
 // Stand-in for a line of point laser distance sensors (Modbus RTU over RS-485): several sensors
 // on one serial line, each with its own register table, answering the frames PointLaserUserSoftware
-// sends. Usage: SensorSim.exe PORT [ID...] (ids 1 2 3 by default). Baud rate and parity are stored,
-// not acted on, as the line here is a pseudo-terminal.
+// sends. Usage: SensorSim.exe PORT [ID...] (ids 1 2 3 by default). It prints each value a sensor
+// stores. Baud rate and parity are stored, not acted on, as the line here is a pseudo-terminal.
 using System;
 using System.Collections.Generic;
 using System.IO.Ports;
@@ -106,6 +106,7 @@ namespace SensorSim
                     {
                         sensor.Registers[address] = value;
                     }
+                    Console.WriteLine($"sensor {frame[0]} register {address} = {sensor.Registers[address]}");
                     yield return PortDataUtil.GenerateCRC(frame.Take(6).ToArray());
                     if (address == 0x10)
                     {
