@@ -107,6 +107,7 @@ namespace SensorSim
                         sensor.Registers[address] = value;
                     }
                     Console.WriteLine($"sensor {frame[0]} register {address} = {sensor.Registers[address]}");
+                    Console.Out.Flush();
                     yield return PortDataUtil.GenerateCRC(frame.Take(6).ToArray());
                     if (address == 0x10)
                     {

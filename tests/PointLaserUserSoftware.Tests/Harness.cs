@@ -123,16 +123,20 @@ namespace PointLaserUserSoftware.Tests
             simulator.OutputDataReceived += (s, e) =>
             {
                 string[] words = e.Data?.Split(' ');
-                if (words?.Length == 5)
+                if (words?.Length == 6)
                 {
-                    Stored[words[1] + " " + words[3]] = int.Parse(words[4]);
+                    Stored[words[1] + " " + words[3]] = int.Parse(words[5]);
                 }
             };
             simulator.BeginOutputReadLine();
             Thread.Sleep(700);
         }
 
-        public int? Value(int id, int register) => Stored.TryGetValue(id + " " + register, out int v) ? v : (int?)null;
+        public int? Value(int id, int register)
+        {
+            Thread.Sleep(200);
+            return Stored.TryGetValue(id + " " + register, out int v) ? v : (int?)null;
+        }
 
         private void StopSimulator()
         {
@@ -200,6 +204,11 @@ namespace PointLaserUserSoftware.Tests
         public void Search()
         {
             Click("uiButton5");
+            WaitForSearch();
+        }
+
+        public void WaitForSearch()
+        {
             Ui.WaitFor(() => Get<ComboBox>("SCXZBox").SelectedIndex == -1);
             Ui.WaitFor(() => Get<ComboBox>("SCXZBox").SelectedIndex == 0 && Get<Button>("uiButton5").Enabled);
         }
