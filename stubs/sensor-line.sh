@@ -15,7 +15,8 @@ if [ "${1:-}" = --ids ]; then
 fi
 dir=$(mktemp -d)
 pids=""
-trap 'kill $pids 2>/dev/null; rm -rf "$dir"' EXIT
+# COMMAND's temporary files go into the same folder, so what it leaves running there is stopped too.
+trap 'rc=$?; set +e; { kill $pids; pkill -f "$dir"; wait; } 2>/dev/null; rm -rf "$dir"; exit $rc' EXIT
 gcc -shared -fPIC -O2 -o "$dir/ptyfix.so" "$here/ptyfix.c" -ldl
 dotnet build "$here/SensorSim" -v q -nologo >/dev/null
 export LD_PRELOAD="$dir/ptyfix.so"
@@ -25,6 +26,6 @@ pids="$pids $!"
 while [ ! -e "$dir/ttySIM" ] || [ ! -e "$dir/ttyAPP" ]; do sleep 0.1; done
 mono "$SENSOR_SIM" "$dir/ttySIM" $ids &
 pids="$pids $!"
-export SENSOR_PORT="$dir/ttyAPP"
+export SENSOR_PORT="$dir/ttyAPP" TMPDIR="$dir"
 echo "Sensors $ids: type $SENSOR_PORT into the connection dialog."
 "$@"

@@ -167,7 +167,7 @@ namespace PointLaserUserSoftware.Tests
             }
         }
 
-        private static void Write(App app, string box, string button, double value)
+        internal static void Write(App app, string box, string button, double value)
         {
             Ui.Do(() =>
             {
