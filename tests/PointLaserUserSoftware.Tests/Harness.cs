@@ -213,6 +213,14 @@ namespace PointLaserUserSoftware.Tests
             Ui.WaitFor(() => Get<ComboBox>("SCXZBox").SelectedIndex == 0 && Get<Button>("uiButton5").Enabled);
         }
 
+        /// <summary>Presses 单次读取 and waits for the first tile's reading.</summary>
+        public void SingleRead()
+        {
+            int count = Tiles[0].ExcelX.Count;
+            Click("uiButton4");
+            Ui.WaitFor(() => Tiles[0].ExcelX.Count == count + 1);
+        }
+
         public Controls.SensorControl[] Tiles =>
             Ui.Do(() => Get<FlowLayoutPanel>("flowLayoutPanel1").Controls.Cast<Controls.SensorControl>().ToArray());
 

@@ -93,9 +93,8 @@ namespace PointLaserUserSoftware.Tests
             using (var app = App.Connected(1))
             {
                 app.Search();
-                app.Click("uiButton4");
                 var tile = app.Tiles[0];
-                Ui.WaitFor(() => tile.ExcelX.Count == 1);
+                app.SingleRead();
                 Thread.Sleep(1000);
                 Assert.Single(tile.ExcelX);
                 Assert.Equal((tile.data / 100.0).ToString("F2") + "mm", tile.Distance);
@@ -108,9 +107,8 @@ namespace PointLaserUserSoftware.Tests
             using (var app = App.Connected(1))
             {
                 app.Search();
-                app.Click("uiButton4");
                 var tile = app.Tiles[0];
-                Ui.WaitFor(() => tile.ExcelX.Count == 1);
+                app.SingleRead();
                 var box = app.Get<UIComboBox>("uiComboBox1");
                 Ui.Do(() => box.SelectedItem = "十六进制");
                 byte[] bytes = BitConverter.GetBytes((float)(tile.data / 100.0));
@@ -246,10 +244,8 @@ namespace PointLaserUserSoftware.Tests
             {
                 app.Search();
                 var tile = app.Tiles[0];
-                app.Click("uiButton4");
-                Ui.WaitFor(() => tile.ExcelX.Count == 1);
-                app.Click("uiButton4");
-                Ui.WaitFor(() => tile.ExcelX.Count == 2);
+                app.SingleRead();
+                app.SingleRead();
                 string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
                 Ui.Post(() => app.Get<UIButton>("uiButton8").PerformClick());
                 var dialog = Ui.WaitFor(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm"));
@@ -282,10 +278,8 @@ namespace PointLaserUserSoftware.Tests
             {
                 app.Search();
                 var tile = app.Tiles[0];
-                app.Click("uiButton4");
-                Ui.WaitFor(() => tile.ExcelX.Count == 1);
-                app.Click("uiButton4");
-                Ui.WaitFor(() => tile.ExcelX.Count == 2);
+                app.SingleRead();
+                app.SingleRead();
                 var plot = app.Get<FormsPlot>("plot");
                 var cross = app.Get<UICheckBox>("CrossCheckBox");
                 var readout = app.Get<UILabel>("dataXYBox");
