@@ -47,13 +47,13 @@ namespace PointLaserUserSoftware.Controls
         public string SensorName
         {
             get => nameLabel.Text;
-            set => Show(nameLabel, value);
+            set => SetText(nameLabel, value);
         }
 
         public string Distance
         {
             get => distanceLabel.Text;
-            set => Show(distanceLabel, value);
+            set => SetText(distanceLabel, value);
         }
 
         public bool Status
@@ -62,7 +62,7 @@ namespace PointLaserUserSoftware.Controls
             set
             {
                 status = value;
-                Show(statusLabel, value ? "在线" : "离线");
+                SetText(statusLabel, value ? "在线" : "离线");
             }
         }
 
@@ -81,7 +81,7 @@ namespace PointLaserUserSoftware.Controls
         }
 
         // The polling thread sets the reading and status, so the label is updated on the UI thread.
-        private void Show(Label label, string text)
+        private void SetText(Label label, string text)
         {
             if (InvokeRequired)
             {
