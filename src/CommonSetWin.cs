@@ -19,6 +19,19 @@ namespace PointLaserUserSoftware
         private readonly int baudIndex;
         private readonly int parityIndex;
 
+        /// <summary>Lists the baud rates and parities in the order of the arrays above.</summary>
+        internal static void AddItems(ComboBox baudBox, ComboBox parityBox)
+        {
+            foreach (int rate in BaudRates)
+            {
+                baudBox.Items.Add(rate.ToString());
+            }
+            foreach (Parity p in Parities)
+            {
+                parityBox.Items.Add(p.ToString());
+            }
+        }
+
         /// <param name="apply">Called on confirm with the rate, the parity and their indexes; an
         /// index is -1 where the setting was left unchanged.</param>
         public CommonSetWin(int baudRate, Parity parity, Action<int, Parity, int, int> apply)
@@ -30,14 +43,7 @@ namespace PointLaserUserSoftware
             Controls.Add(new Label { Text = "波特率", Left = 20, Top = 23, Width = 70 });
             Controls.Add(new Label { Text = "校验位", Left = 20, Top = 63, Width = 70 });
             Controls.AddRange(new Control[] { baudBox, parityBox, confirmButton });
-            foreach (int rate in BaudRates)
-            {
-                baudBox.Items.Add(rate.ToString());
-            }
-            foreach (Parity p in Parities)
-            {
-                parityBox.Items.Add(p.ToString());
-            }
+            AddItems(baudBox, parityBox);
             baudIndex = baudBox.SelectedIndex = Array.IndexOf(BaudRates, baudRate);
             parityIndex = parityBox.SelectedIndex = Array.IndexOf(Parities, parity);
             confirmButton.Click += (s, e) =>

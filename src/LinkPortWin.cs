@@ -30,14 +30,7 @@ namespace PointLaserUserSoftware
             Controls.AddRange(new Control[] { portBox, baudBox, parityBox, connectButton, errorLabel });
             portBox.Items.AddRange(SerialPort.GetPortNames());
             portBox.Text = serialPort.PortName;
-            foreach (int rate in CommonSetWin.BaudRates)
-            {
-                baudBox.Items.Add(rate.ToString());
-            }
-            foreach (Parity p in CommonSetWin.Parities)
-            {
-                parityBox.Items.Add(p.ToString());
-            }
+            CommonSetWin.AddItems(baudBox, parityBox);
             baudBox.SelectedIndex = Math.Max(0, Array.IndexOf(CommonSetWin.BaudRates, serialPort.BaudRate));
             parityBox.SelectedIndex = Math.Max(0, Array.IndexOf(CommonSetWin.Parities, serialPort.Parity));
             connectButton.Click += ConnectButton_Click;
