@@ -59,6 +59,13 @@ namespace ScottPlot.WinForms
             }
         }
 
+        // Mono gives the mouse wheel to the focused control, so the chart takes the focus when it is clicked.
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            Focus();
+            base.OnMouseDown(e);
+        }
+
         protected override void OnResize(EventArgs e)
         {
             base.OnResize(e);
