@@ -437,6 +437,12 @@ namespace PointLaserUserSoftware
         /// </summary>
         private async void Sensor_Click_init(SensorControl control,bool update)
         {
+            // The scan stays in progress until every probe has ended, so a second scan cannot
+            // clear the panel or use the port while a probe awaits.
+            lock(_queryLock)
+            {
+                _isQueryInProgress = true;
+            }
             this.CurrentSensorContorl = control;
             
             // 保存当前选中的传感器ID
@@ -573,6 +579,10 @@ namespace PointLaserUserSoftware
             }
             
             RunToControl(true); // 确保控件启用
+            lock(_queryLock)
+            {
+                _isQueryInProgress = false;
+            }
         }
         
         /// <summary>
@@ -594,6 +604,10 @@ namespace PointLaserUserSoftware
                 for (int i = 0; i < resByte.Length; i++)
                 {
                     byte value = ReadPortData();
+                    if (timeOut)
+                    {
+                        return;
+                    }
                     resByte[i] = value;
                 }
             }));
@@ -611,8 +625,8 @@ namespace PointLaserUserSoftware
             return res;
         }
         /// <summary>
-        /// Same pattern, but a timeout stops the read early. Unread bytes stay 0, so a lost reply
-        /// also yields 0.
+        /// Same pattern: a timeout stops the read early. Unread bytes stay 0, so a lost reply also
+        /// yields 0.
         /// </summary>
         private int handleQueryCkcbParam(int id)
         {

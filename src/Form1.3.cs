@@ -512,6 +512,16 @@ namespace PointLaserUserSoftware
 
                 }
             }));
+            // A write is taken only when its echo carries function 0x10. Otherwise the sensor kept
+            // its old setting, so the error is shown and the boxes are loaded from it again, without
+            // writing.
+            if (resByte[1] != 0x10)
+            {
+                ShowMessage(resByte[1] == 0 ? "此传感器断连！" : "设置失败,请重新设置！");
+                updateSet = false;
+                AssignmentCurrentSensorSet();
+                updateSet = true;
+            }
 
             return resByte;
         }
@@ -1119,11 +1129,11 @@ namespace PointLaserUserSoftware
                 return false;
             }
 
-            serialPort.Write(data, 0, data.Length);
-            // This clears whatever was waiting in the input buffer before the reply is read. That
-            // includes bytes left over from an earlier reply that was cut short by a mismatch or a
-            // timeout.
+            // This clears whatever was waiting in the input buffer before the command goes out, so
+            // the reply is kept whole. That includes bytes left over from an earlier reply that was
+            // cut short by a mismatch or a timeout.
             serialPort.DiscardInBuffer();
+            serialPort.Write(data, 0, data.Length);
             return true;
         }
 

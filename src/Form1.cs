@@ -392,8 +392,9 @@ namespace PointLaserUserSoftware
             LOWERLIMITBox.DoubleValue = CurrentSensorContorl.SensorSet.lower_limit_value / (double)CurrentSensorContorl.SensorSet.dividend;
             IPBox.IntValue = CurrentSensorContorl.SensorSet.id;
 
-            // The polling loop runs off the UI thread until run is cleared by the stop button.
-            Task.Run(() =>
+            // The polling loop runs off the UI thread until run is cleared by the stop button. Each
+            // pass is awaited, so one pass over the sensors ends before the next begins.
+            Task.Run(async () =>
             {
                 while (run)
                 {
@@ -412,7 +413,7 @@ namespace PointLaserUserSoftware
                     if (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - timestamp > timeSpan)
                     {
                         timestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-                        AddData();
+                        await AddData();
                     }
                 }
             });
@@ -459,7 +460,7 @@ namespace PointLaserUserSoftware
             run = false;
             RunToControl(true);
         }
-        private async void AddData()
+        private async Task AddData()
         {
             // 先获取在线传感器列表
             List<SensorControl> sensorsToProcess = new List<SensorControl>();

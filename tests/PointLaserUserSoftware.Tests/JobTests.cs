@@ -1,9 +1,11 @@
 using System;
 using System.IO;
+using System.IO.Ports;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using OfficeOpenXml;
+using PointLaserUserSoftware.Utils;
 using ScottPlot.WinForms;
 using Sunny.UI;
 using Xunit;
@@ -19,7 +21,7 @@ namespace PointLaserUserSoftware.Tests
             {
                 Assert.Contains("无法打开串口", app.Connect(app.Line.Port + "-missing"));
                 Assert.Null(app.Connect(app.Line.Port));
-                Assert.True(Ui.Do(() => app.Get<System.IO.Ports.SerialPort>("serialPort").IsOpen));
+                Assert.True(Ui.Do(() => app.Get<SerialPort>("serialPort").IsOpen));
                 Assert.IsType<ScottPlot.WinForms.FormsPlot>(Ui.Do(() => app.Get<UIPanel>("ChartPanel").Controls[0]));
                 Assert.Equal("实际距离", Ui.Do(() => app.Get<UIComboBox>("uiComboBox1").Text));
             }
@@ -81,6 +83,10 @@ namespace PointLaserUserSoftware.Tests
                     Assert.Equal(tile.ExcelY.Last(), tile.Distance);
                     Assert.Equal(tile.DataX.Count, tile.scatter.Data.GetScatterPoints().Count);
                     Assert.InRange(tile.DataY.Last(), 65, 135);
+                    // One pass waits 200 ms for each sensor's reply and pauses 200 ms after it, so
+                    // a sensor's samples are a whole pass over both sensors apart.
+                    var times = tile.ExcelX.Select(DateTime.Parse).ToList();
+                    Assert.All(times.Zip(times.Skip(1), (a, b) => (b - a).TotalMilliseconds), gap => Assert.True(gap > 700));
                 }
                 Thread.Sleep(1500);
                 Assert.Equal(counts, Ui.Do(() => app.Tiles.Select(t => t.DataX.Count).ToArray()));
@@ -130,7 +136,34 @@ namespace PointLaserUserSoftware.Tests
                 Ui.Do(() => app.Get<UIComboBox>("GZMSBox").SelectedItem = "高速模式");
                 Ui.WaitFor(() => app.Line.Value(1, 1) == 2);
                 Assert.NotEqual(2, app.Line.Value(2, 1));
+
+                // A sensor that refuses the write keeps its setting, and the box is loaded from it.
+                app.Line.Restart();
+                using (var sensorEnd = new SerialPort(app.Line.SimEnd) { ReadTimeout = 3000 })
+                {
+                    sensorEnd.Open();
+                    Ui.Post(() => app.Get<UIComboBox>("GZMSBox").SelectedItem = "标准模式");
+                    Frame(sensorEnd, 11);
+                    sensorEnd.Write(PortDataUtil.GenerateCRC(new byte[] { 1, 0x88, 0, 1, 0, 1 }), 0, 8);
+                    for (int i = 0; i < 10; i++)
+                    {
+                        byte register = Frame(sensorEnd, 8)[3];
+                        sensorEnd.Write(PortDataUtil.GenerateCRC(new byte[] { 1, 4, 4, 0, 0, 0, (byte)(register == 1 ? 2 : 0) }), 0, 9);
+                    }
+                    Assert.Equal("设置失败,请重新设置！", app.Message());
+                    Assert.Equal("高速模式", Ui.Do(() => app.Get<UIComboBox>("GZMSBox").Text));
+                }
             }
+        }
+
+        private static byte[] Frame(SerialPort port, int length)
+        {
+            var frame = new byte[length];
+            for (int i = 0; i < length; i++)
+            {
+                frame[i] = (byte)port.ReadByte();
+            }
+            return frame;
         }
 
         [Fact]
@@ -230,7 +263,7 @@ namespace PointLaserUserSoftware.Tests
                     Assert.Equal(19200, app.Line.Value(id, 14));
                     Assert.Equal(2, app.Line.Value(id, 15));
                 }
-                var port = app.Get<System.IO.Ports.SerialPort>("serialPort");
+                var port = app.Get<SerialPort>("serialPort");
                 Assert.Equal(19200, port.BaudRate);
                 Assert.Equal(System.IO.Ports.Parity.Even, port.Parity);
                 Assert.Equal(2, app.Tiles.Length);
