@@ -143,27 +143,17 @@ namespace PointLaserUserSoftware.Tests
                 {
                     sensorEnd.Open();
                     Ui.Post(() => app.Get<UIComboBox>("GZMSBox").SelectedItem = "标准模式");
-                    Frame(sensorEnd, 11);
+                    RuleTests.Read(sensorEnd, 11);
                     sensorEnd.Write(PortDataUtil.GenerateCRC(new byte[] { 1, 0x88, 0, 1, 0, 1 }), 0, 8);
                     for (int i = 0; i < 10; i++)
                     {
-                        byte register = Frame(sensorEnd, 8)[3];
+                        byte register = RuleTests.Read(sensorEnd, 8)[3];
                         sensorEnd.Write(PortDataUtil.GenerateCRC(new byte[] { 1, 4, 4, 0, 0, 0, (byte)(register == 1 ? 2 : 0) }), 0, 9);
                     }
                     Assert.Equal("设置失败,请重新设置！", app.Message());
                     Assert.Equal("高速模式", Ui.Do(() => app.Get<UIComboBox>("GZMSBox").Text));
                 }
             }
-        }
-
-        private static byte[] Frame(SerialPort port, int length)
-        {
-            var frame = new byte[length];
-            for (int i = 0; i < length; i++)
-            {
-                frame[i] = (byte)port.ReadByte();
-            }
-            return frame;
         }
 
         [Fact]

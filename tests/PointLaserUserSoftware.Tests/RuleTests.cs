@@ -35,7 +35,7 @@ namespace PointLaserUserSoftware.Tests
             }
         }
 
-        private static byte[] Read(SerialPort port, int count)
+        internal static byte[] Read(SerialPort port, int count)
         {
             var data = new byte[count];
             for (int i = 0; i < count; i++)
