@@ -443,7 +443,7 @@ namespace PointLaserUserSoftware
             {
                 _isQueryInProgress = true;
             }
-            this.CurrentSensorContorl = control;
+            this.CurrentSensorControl = control;
             
             // 保存当前选中的传感器ID
             byte currentSensorId = 0;
@@ -462,9 +462,9 @@ namespace PointLaserUserSoftware
             foreach (SensorControl c in flowLayoutPanel1.Controls)
             {
                 RunToControl(false);
-                if (c.SensorSet.id == CurrentSensorContorl.SensorSet.id)
+                if (c.SensorSet.id == CurrentSensorControl.SensorSet.id)
                 {
-                    CurrentSensorContorl.SensorSet.selected = true;
+                    CurrentSensorControl.SensorSet.selected = true;
                     currentSensorId = c.SensorSet.id;
                     
                     //清除combox的选中
@@ -567,7 +567,7 @@ namespace PointLaserUserSoftware
                     }
                     
                     // 更新当前选中的传感器
-                    CurrentSensorContorl = firstOnlineSensor;
+                    CurrentSensorControl = firstOnlineSensor;
                     AssignmentCurrentSensorSet(firstOnlineSensor.SensorSet.id);
                     
                     tipLabel.Text = $"传感器 {currentSensorId} 不在线，已自动选择传感器 {firstOnlineSensor.SensorSet.id}";
@@ -956,12 +956,12 @@ namespace PointLaserUserSoftware
         /// </summary>
         private void Sensor_Click(SensorControl control, bool update)
         {
-            CurrentSensorContorl = control;
+            CurrentSensorControl = control;
             foreach (SensorControl c in flowLayoutPanel1.Controls)
             {
-                if (c.SensorSet.id == CurrentSensorContorl.SensorSet.id)
+                if (c.SensorSet.id == CurrentSensorControl.SensorSet.id)
                 {
-                    CurrentSensorContorl.SensorSet.selected = true;
+                    CurrentSensorControl.SensorSet.selected = true;
                 }
                 else
                 {
@@ -1000,13 +1000,13 @@ namespace PointLaserUserSoftware
             {
                 // Thresholds are sent as integers scaled by dividend, and the cast truncates
                 // toward zero: 12.345 with dividend 100 becomes 1234.
-                var y = PortDataUtil.IntToByte((int)(LOWERLIMITBox.DoubleValue * CurrentSensorContorl.SensorSet.dividend));
+                var y = PortDataUtil.IntToByte((int)(LOWERLIMITBox.DoubleValue * CurrentSensorControl.SensorSet.dividend));
                 // The frame writes two registers from 0x000D with a byte count of 4. Byte 0 is
                 // replaced by the sensor address and bytes 7 to 10 by the value.
                 byte[] sendData = new byte[] { 0x00, 0x10, 0x00, 0x0D, 0x00, 0x02, 0x04, 0x00, 0x00, 0x00, 0x00 };
                 
                 // 设置传感器ID
-                sendData[0] = CurrentSensorContorl.SensorSet.id;
+                sendData[0] = CurrentSensorControl.SensorSet.id;
                 
                 // 数据格式，高位在前，低位在后
                 sendData[7] = y[3];  // 最高字节放在第8个字节
@@ -1019,18 +1019,18 @@ namespace PointLaserUserSoftware
                     // The expected reply is the first six bytes of the request plus CRC. Any other
                     // reply counts as a failed write.
                     byte[] res = new byte[] { 0x00, 0x10, 0x00, 0x0D, 0x00, 0x02 };
-                    res[0] = CurrentSensorContorl.SensorSet.id;
+                    res[0] = CurrentSensorControl.SensorSet.id;
 
                     if (ValidateResByte(PortDataUtil.GenerateCRC(res)))
                     {
                         // Here the stored limit changes only after the sensor echoed the write.
-                        CurrentSensorContorl.SensorSet.lower_limit_value = (int)(LOWERLIMITBox.DoubleValue * CurrentSensorContorl.SensorSet.dividend);
+                        CurrentSensorControl.SensorSet.lower_limit_value = (int)(LOWERLIMITBox.DoubleValue * CurrentSensorControl.SensorSet.dividend);
 
                     }
                     else
                     {
                         //通讯失败阈值回退
-                        LOWERLIMITBox.DoubleValue = (double)CurrentSensorContorl.SensorSet.lower_limit_value / CurrentSensorContorl.SensorSet.dividend;
+                        LOWERLIMITBox.DoubleValue = (double)CurrentSensorControl.SensorSet.lower_limit_value / CurrentSensorControl.SensorSet.dividend;
                     }
                     // The button is disabled after any frame that was sent, whether or not it was
                     // confirmed. Focusing the box enables it again.
@@ -1062,12 +1062,12 @@ namespace PointLaserUserSoftware
             }
             else
             {
-                var y = PortDataUtil.IntToByte((int)(UPLIMITBox.DoubleValue * CurrentSensorContorl.SensorSet.dividend));
+                var y = PortDataUtil.IntToByte((int)(UPLIMITBox.DoubleValue * CurrentSensorControl.SensorSet.dividend));
                 // This is the same frame layout as the lower limit, but at register 0x000C.
                 byte[] indata = new byte[] { 0x00, 0x10, 0x00, 0x0C, 0x00, 0x02, 0x04, 0x00, 0x00, 0x00, 0x00 };
                 
                 // 设置传感器ID
-                indata[0] = CurrentSensorContorl.SensorSet.id;
+                indata[0] = CurrentSensorControl.SensorSet.id;
                 
                 // 数据格式，高位在前，低位在后
                 indata[7] = y[3];  // 最高字节放在第8个字节
@@ -1081,16 +1081,16 @@ namespace PointLaserUserSoftware
                 if (SendData(PortDataUtil.GenerateCRC(indata)))
                 {
                     byte[] outdata = new byte[] { 0x00, 0x10, 0x00, 0x0C, 0x00, 0x02 };
-                    outdata[0] = CurrentSensorContorl.SensorSet.id;
+                    outdata[0] = CurrentSensorControl.SensorSet.id;
 
                     if (ValidateResByte(PortDataUtil.GenerateCRC(outdata)))
                     {
-                        CurrentSensorContorl.SensorSet.up_limit_value = (int)(UPLIMITBox.DoubleValue * CurrentSensorContorl.SensorSet.dividend);
+                        CurrentSensorControl.SensorSet.up_limit_value = (int)(UPLIMITBox.DoubleValue * CurrentSensorControl.SensorSet.dividend);
                         
                         //当前模式为通常检测模式时，上阈值下阈值绑定
                         if(LOWERLIMITBox.DoubleValue > UPLIMITBox.DoubleValue && JCSCBox.SelectedItem.ToString() == "通常检测")
                         {
-                            CurrentSensorContorl.SensorSet.lower_limit_value = CurrentSensorContorl.SensorSet.up_limit_value;
+                            CurrentSensorControl.SensorSet.lower_limit_value = CurrentSensorControl.SensorSet.up_limit_value;
                             LOWERLIMITBox.DoubleValue = UPLIMITBox.DoubleValue;
                         }
 
@@ -1098,7 +1098,7 @@ namespace PointLaserUserSoftware
                     else
                     {
                         //通讯失败阈值回退
-                        UPLIMITBox.DoubleValue = (double)CurrentSensorContorl.SensorSet.up_limit_value / CurrentSensorContorl.SensorSet.dividend;
+                        UPLIMITBox.DoubleValue = (double)CurrentSensorControl.SensorSet.up_limit_value / CurrentSensorControl.SensorSet.dividend;
                     }
                     uplimitBtn.Enabled = false;
                 }
@@ -1116,7 +1116,7 @@ namespace PointLaserUserSoftware
             // This writes the single value 0x0001 to register 0x000B (one register, two data
             // bytes). The address byte at index 0 is overwritten just below.
             byte[] indata = new byte[] { 0x00, 0x10, 0x00, 0x0B, 0x00, 0x01, 0x02, 0x00, 0x01 };
-            indata[0] = CurrentSensorContorl.SensorSet.id;
+            indata[0] = CurrentSensorControl.SensorSet.id;
             if (!SendData(PortDataUtil.GenerateCRC(indata)))
             {
                 //数据发送失败
@@ -1126,7 +1126,7 @@ namespace PointLaserUserSoftware
             // The write is accepted only if the reply echoes address, function, register and count
             // with a matching CRC.
             byte[] b = new byte[] { 0x00, 0x10, 0x00, 0x0B, 0x00, 0x01 };
-            b[0] = CurrentSensorContorl.SensorSet.id;
+            b[0] = CurrentSensorControl.SensorSet.id;
             if (!ValidateResByte(PortDataUtil.GenerateCRC(b)))
             {
                 return;
@@ -1137,7 +1137,7 @@ namespace PointLaserUserSoftware
             // This reads back two registers from 0x000B with function 0x04. The reply is taken as
             // exactly 9 bytes: address, function, byte count, four data bytes and a two-byte CRC.
             byte[] testdata = new byte[] { 0x00, 0x04, 0x00, 0x0B, 0x00, 0x02 };
-            testdata[0] = CurrentSensorContorl.SensorSet.id;
+            testdata[0] = CurrentSensorControl.SensorSet.id;
             if (!SendData(PortDataUtil.GenerateCRC(testdata)))
             {
                 //数据发送失败
@@ -1164,8 +1164,8 @@ namespace PointLaserUserSoftware
                 // platform this makes resByte[5] the high byte and resByte[6] the low byte of a
                 // signed 16-bit value. For example, 0xFF, 0x38 gives -200, which is shown as -2
                 // when dividend is 100.
-                CurrentSensorContorl.SensorSet.zero_value = BitConverter.ToInt16(new byte[] { resByte[6], resByte[5] }, 0);
-                ZEROBox.DoubleValue = (double)CurrentSensorContorl.SensorSet.zero_value / CurrentSensorContorl.SensorSet.dividend;
+                CurrentSensorControl.SensorSet.zero_value = BitConverter.ToInt16(new byte[] { resByte[6], resByte[5] }, 0);
+                ZEROBox.DoubleValue = (double)CurrentSensorControl.SensorSet.zero_value / CurrentSensorControl.SensorSet.dividend;
             }
         }
     }

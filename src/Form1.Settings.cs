@@ -26,7 +26,7 @@ namespace PointLaserUserSoftware
             // This writes 0 to register 0x0B. The button then reads the zero value back from the
             // sensor instead of assuming it.
             var queryByteData = new byte[] { 0x00, 0x10, 0x00, 0x0B, 0x00, 0x01, 0x02, 0x00, 0x00 };
-            queryByteData[0] = CurrentSensorContorl.SensorSet.id;
+            queryByteData[0] = CurrentSensorControl.SensorSet.id;
 
             var portSendBool = SendData(PortDataUtil.GenerateCRC(queryByteData));
 
@@ -38,7 +38,7 @@ namespace PointLaserUserSoftware
             // A write reply echoes id, function code, register address and register count (6
             // bytes), and GenerateCRC appends the CRC. ValidateResByte then reads that many bytes.
             var queryResData = new byte[] { 0x00, 0x10, 0x00, 0x0B, 0x00, 0x01 };
-            queryResData[0] = CurrentSensorContorl.SensorSet.id;
+            queryResData[0] = CurrentSensorControl.SensorSet.id;
             //先判断响应指令
             var validateRes = ValidateResByte(PortDataUtil.GenerateCRC(queryResData));
             if (!validateRes)
@@ -48,7 +48,7 @@ namespace PointLaserUserSoftware
 
             //读取返回的值
             var queryData = new byte[] { 0x00, 0x04, 0x00, 0x0B, 0x00, 0x02 };
-            queryData[0] = CurrentSensorContorl.SensorSet.id;
+            queryData[0] = CurrentSensorControl.SensorSet.id;
             var sendBool = SendData(PortDataUtil.GenerateCRC(queryData));
 
             if (!sendBool)
@@ -84,8 +84,8 @@ namespace PointLaserUserSoftware
                 // count, four data bytes, CRC, that is the second register read back as a signed
                 // 16-bit value. For example, bytes 5 = 0xFF and 6 = 0x38 give 0xFF38 = -200, which
                 // shows as -2.0 when dividend is 100.
-                CurrentSensorContorl.SensorSet.zero_value = BitConverter.ToInt16(new byte[] { resByte[6], resByte[5] }, 0);
-                ZEROBox.DoubleValue = (double)CurrentSensorContorl.SensorSet.zero_value / CurrentSensorContorl.SensorSet.dividend;
+                CurrentSensorControl.SensorSet.zero_value = BitConverter.ToInt16(new byte[] { resByte[6], resByte[5] }, 0);
+                ZEROBox.DoubleValue = (double)CurrentSensorControl.SensorSet.zero_value / CurrentSensorControl.SensorSet.dividend;
             }
             
 
@@ -106,12 +106,12 @@ namespace PointLaserUserSoftware
 
             // The decimal box value is scaled to an integer and truncated toward zero. For
             // example, 1.239 with dividend 100 becomes 123.
-            var val = PortDataUtil.IntToByte((int)(YCBox.DoubleValue * CurrentSensorContorl.SensorSet.dividend));
+            var val = PortDataUtil.IntToByte((int)(YCBox.DoubleValue * CurrentSensorControl.SensorSet.dividend));
 
             // Two registers (byte count 4) are written starting at register 0x04. The four bytes
             // from IntToByte are placed in reverse index order at positions 7 to 10.
             var queryByteData = new byte[] { 0x00, 0x10, 0x00, 0x04, 0x00, 0x02, 0x04, 0x00, 0x00, 0x00, 0x00 };
-            queryByteData[0] = CurrentSensorContorl.SensorSet.id;
+            queryByteData[0] = CurrentSensorControl.SensorSet.id;
             queryByteData[7] = val[3];
             queryByteData[8] = val[2];
             queryByteData[9] = val[1];
@@ -121,18 +121,18 @@ namespace PointLaserUserSoftware
             if (portSendBool)
             {
                 var queryResData = new byte[] { 0x00, 0x10, 0x00, 0x04, 0x00, 0x02 };
-                queryResData[0] = CurrentSensorContorl.SensorSet.id;
+                queryResData[0] = CurrentSensorControl.SensorSet.id;
                 //先判断响应指令
                 var validateRes = ValidateResByte(PortDataUtil.GenerateCRC(queryResData));
                 if (validateRes)
                 {
                     // The stored value changes only after the sensor echoes the write. If the echo
                     // is rejected, the box is reset to the stored value instead.
-                    CurrentSensorContorl.SensorSet.yc_value = (int)(YCBox.DoubleValue * CurrentSensorContorl.SensorSet.dividend);
+                    CurrentSensorControl.SensorSet.yc_value = (int)(YCBox.DoubleValue * CurrentSensorControl.SensorSet.dividend);
                 }
                 else
                 {
-                    YCBox.DoubleValue = (double)CurrentSensorContorl.SensorSet.yc_value / CurrentSensorContorl.SensorSet.dividend;
+                    YCBox.DoubleValue = (double)CurrentSensorControl.SensorSet.yc_value / CurrentSensorControl.SensorSet.dividend;
                 }
                 // The button is disabled whether or not the write was accepted. Focusing YCBox
                 // enables it again.
@@ -144,7 +144,7 @@ namespace PointLaserUserSoftware
 
             var queryByteData = new byte[] { 0x00, 0x10, 0x00, 0x0F, 0x00, 0x01, 0x02, 0x00, 0x00 };
 
-            queryByteData[0] = CurrentSensorContorl.SensorSet.id;
+            queryByteData[0] = CurrentSensorControl.SensorSet.id;
             var portSendBool = SendData(PortDataUtil.GenerateCRC(queryByteData));
 
             if (!portSendBool)
@@ -153,7 +153,7 @@ namespace PointLaserUserSoftware
             }
 
             var queryResData = new byte[] { 0x00, 0x10, 0x00, 0x0F, 0x00, 0x01 };
-            queryResData[0] = CurrentSensorContorl.SensorSet.id;
+            queryResData[0] = CurrentSensorControl.SensorSet.id;
             //先判断响应指令
             var portBool = ValidateResByte(PortDataUtil.GenerateCRC(queryResData));
 
@@ -161,9 +161,9 @@ namespace PointLaserUserSoftware
             {
                 // 延时200ms
                 Thread.Sleep(200);
-                CurrentSensorContorl.SensorName = Convert.ToUInt16(CurrentSensorContorl.SensorSet.id) + "号传感器";
+                CurrentSensorControl.SensorName = Convert.ToUInt16(CurrentSensorControl.SensorSet.id) + "号传感器";
 
-                Sensor_Click(CurrentSensorContorl, true);
+                Sensor_Click(CurrentSensorControl, true);
                
                 ShowMessage("复位成功");
             }
@@ -186,10 +186,10 @@ namespace PointLaserUserSoftware
             {
                 // The sensor being edited is left out of the check, so resending its own id is
                 // allowed.
-                if (sensorControl.SensorSet.id != CurrentSensorContorl.SensorSet.id && sensorControl.SensorSet.id == IPBox.IntValue)
+                if (sensorControl.SensorSet.id != CurrentSensorControl.SensorSet.id && sensorControl.SensorSet.id == IPBox.IntValue)
                 {
                     ShowMessage("当前id重复");
-                    IPBox.IntValue = (int)CurrentSensorContorl.SensorSet.id;
+                    IPBox.IntValue = (int)CurrentSensorControl.SensorSet.id;
                     return;
                 }
             }
@@ -202,7 +202,7 @@ namespace PointLaserUserSoftware
 
             // The command is addressed to the old id because the sensor still answers at that id.
             // The expected echo below uses the old id as well.
-            queryByteData[0] = CurrentSensorContorl.SensorSet.id;
+            queryByteData[0] = CurrentSensorControl.SensorSet.id;
             queryByteData[7] = valMsg[1];
             queryByteData[8] = valMsg[0];
 
@@ -211,7 +211,7 @@ namespace PointLaserUserSoftware
             if (portSendBool)
             {
                 var queryResData = new byte[] { 0x00, 0x10, 0x00, 0x10, 0x00, 0x01 };
-                queryResData[0] = CurrentSensorContorl.SensorSet.id;
+                queryResData[0] = CurrentSensorControl.SensorSet.id;
                 //先判断响应指令
                 var portBool = ValidateResByte(PortDataUtil.GenerateCRC(queryResData));
 
@@ -219,13 +219,13 @@ namespace PointLaserUserSoftware
                 {
                     // The id, name and plot legend move to the new id only after the sensor has
                     // confirmed the write.
-                    CurrentSensorContorl.SensorSet.id = (byte)IPBox.IntValue;
-                    CurrentSensorContorl.SensorName = Convert.ToUInt16(CurrentSensorContorl.SensorSet.id) + "号传感器";
-                    CurrentSensorContorl.scatter.LegendText = "No." + (CurrentSensorContorl.SensorSet.id).ToString();
+                    CurrentSensorControl.SensorSet.id = (byte)IPBox.IntValue;
+                    CurrentSensorControl.SensorName = Convert.ToUInt16(CurrentSensorControl.SensorSet.id) + "号传感器";
+                    CurrentSensorControl.scatter.LegendText = "No." + (CurrentSensorControl.SensorSet.id).ToString();
                 }
                 else
                 {
-                    IPBox.IntValue = (int)CurrentSensorContorl.SensorSet.id;
+                    IPBox.IntValue = (int)CurrentSensorControl.SensorSet.id;
                 }
                 ipBtn.Enabled = false;
             }
@@ -250,7 +250,7 @@ namespace PointLaserUserSoftware
 
         private bool AssignmentCurrentSensorSet(byte sensorsetId)
         {
-            if (CurrentSensorContorl.SensorSet == null)
+            if (CurrentSensorControl.SensorSet == null)
             {
                 return false;
             }
@@ -274,68 +274,68 @@ namespace PointLaserUserSoftware
                 SCXZBox.SelectedIndex = handleQueryScxzParam(sensorsetId);
                 // lc_value is used directly as an item index, so it must lie within uiComboBox2's
                 // item range.
-                uiComboBox2.SelectedIndex = CurrentSensorContorl.SensorSet.lc_value;
+                uiComboBox2.SelectedIndex = CurrentSensorControl.SensorSet.lc_value;
                 //边沿值
-                if (CurrentSensorContorl.SensorSet.span <= YCBox.Minimum)
+                if (CurrentSensorControl.SensorSet.span <= YCBox.Minimum)
                 {
                     // A lc_value of 5 or more sets the lower limit to 0.2; anything lower sets it
                     // to 0.02.
-                    YCBox.Minimum = CurrentSensorContorl.SensorSet.lc_value >= 5 ? 0.2 : 0.02;
-                    YCBox.Maximum = CurrentSensorContorl.SensorSet.span;
+                    YCBox.Minimum = CurrentSensorControl.SensorSet.lc_value >= 5 ? 0.2 : 0.02;
+                    YCBox.Maximum = CurrentSensorControl.SensorSet.span;
 
                 }
                 else
                 {
-                    YCBox.Maximum = CurrentSensorContorl.SensorSet.span;
-                    YCBox.Minimum = CurrentSensorContorl.SensorSet.lc_value >= 5 ? 0.2 : 0.02;
+                    YCBox.Maximum = CurrentSensorControl.SensorSet.span;
+                    YCBox.Minimum = CurrentSensorControl.SensorSet.lc_value >= 5 ? 0.2 : 0.02;
                 }
 
                 //零点值
-                if (CurrentSensorContorl.SensorSet.endVal / 100 <= ZEROBox.Minimum)
+                if (CurrentSensorControl.SensorSet.endVal / 100 <= ZEROBox.Minimum)
                 {
-                    ZEROBox.Minimum = CurrentSensorContorl.SensorSet.startVal / 100;
-                    ZEROBox.Maximum = CurrentSensorContorl.SensorSet.endVal / 100;
+                    ZEROBox.Minimum = CurrentSensorControl.SensorSet.startVal / 100;
+                    ZEROBox.Maximum = CurrentSensorControl.SensorSet.endVal / 100;
 
                 }
                 else
                 {
-                    ZEROBox.Maximum = CurrentSensorContorl.SensorSet.endVal / 100;
-                    ZEROBox.Minimum = CurrentSensorContorl.SensorSet.startVal / 100;
+                    ZEROBox.Maximum = CurrentSensorControl.SensorSet.endVal / 100;
+                    ZEROBox.Minimum = CurrentSensorControl.SensorSet.startVal / 100;
                 }
 
 
 
                 //上限值
-                if (CurrentSensorContorl.SensorSet.endVal / 100 <= UPLIMITBox.Minimum)
+                if (CurrentSensorControl.SensorSet.endVal / 100 <= UPLIMITBox.Minimum)
                 {
-                    UPLIMITBox.Minimum = CurrentSensorContorl.SensorSet.startVal / 100;
-                    UPLIMITBox.Maximum = CurrentSensorContorl.SensorSet.endVal / 100;
+                    UPLIMITBox.Minimum = CurrentSensorControl.SensorSet.startVal / 100;
+                    UPLIMITBox.Maximum = CurrentSensorControl.SensorSet.endVal / 100;
 
                 }
                 else
                 {
-                    UPLIMITBox.Maximum = CurrentSensorContorl.SensorSet.endVal / 100;
-                    UPLIMITBox.Minimum = CurrentSensorContorl.SensorSet.startVal / 100;
+                    UPLIMITBox.Maximum = CurrentSensorControl.SensorSet.endVal / 100;
+                    UPLIMITBox.Minimum = CurrentSensorControl.SensorSet.startVal / 100;
                 }
                 //下限值
-                if (CurrentSensorContorl.SensorSet.endVal / 100 <= LOWERLIMITBox.Minimum)
+                if (CurrentSensorControl.SensorSet.endVal / 100 <= LOWERLIMITBox.Minimum)
                 {
-                    LOWERLIMITBox.Minimum = CurrentSensorContorl.SensorSet.startVal / 100;
-                    LOWERLIMITBox.Maximum = CurrentSensorContorl.SensorSet.endVal / 100;
+                    LOWERLIMITBox.Minimum = CurrentSensorControl.SensorSet.startVal / 100;
+                    LOWERLIMITBox.Maximum = CurrentSensorControl.SensorSet.endVal / 100;
 
                 }
                 else
                 {
-                    LOWERLIMITBox.Maximum = CurrentSensorContorl.SensorSet.endVal / 100;
-                    LOWERLIMITBox.Minimum = CurrentSensorContorl.SensorSet.startVal / 100;
+                    LOWERLIMITBox.Maximum = CurrentSensorControl.SensorSet.endVal / 100;
+                    LOWERLIMITBox.Minimum = CurrentSensorControl.SensorSet.startVal / 100;
                 }
                 // The values are assigned only after every range has been set, so each value is
                 // checked against the current sensor's bounds and not the previous sensor's.
                 RangeSet();
-                YCBox.DoubleValue = (double)CurrentSensorContorl.SensorSet.yc_value / CurrentSensorContorl.SensorSet.dividend;
-                ZEROBox.DoubleValue = (double)CurrentSensorContorl.SensorSet.zero_value / CurrentSensorContorl.SensorSet.dividend;
-                UPLIMITBox.DoubleValue = (double)CurrentSensorContorl.SensorSet.up_limit_value / CurrentSensorContorl.SensorSet.dividend;
-                LOWERLIMITBox.DoubleValue = (double)CurrentSensorContorl.SensorSet.lower_limit_value / CurrentSensorContorl.SensorSet.dividend;
+                YCBox.DoubleValue = (double)CurrentSensorControl.SensorSet.yc_value / CurrentSensorControl.SensorSet.dividend;
+                ZEROBox.DoubleValue = (double)CurrentSensorControl.SensorSet.zero_value / CurrentSensorControl.SensorSet.dividend;
+                UPLIMITBox.DoubleValue = (double)CurrentSensorControl.SensorSet.up_limit_value / CurrentSensorControl.SensorSet.dividend;
+                LOWERLIMITBox.DoubleValue = (double)CurrentSensorControl.SensorSet.lower_limit_value / CurrentSensorControl.SensorSet.dividend;
             }));
                
 
@@ -345,20 +345,20 @@ namespace PointLaserUserSoftware
         private void AssignmentCurrentSensorSet()
         {
 
-            if (CurrentSensorContorl.SensorSet == null)
+            if (CurrentSensorControl.SensorSet == null)
             {
                 return;
             }
             // Like the overload that takes an id, this one puts the id into IPBox. Unlike it, this
             // one clears every setting box when the sensor does not respond.
-            IPBox.IntValue = Convert.ToInt32(CurrentSensorContorl.SensorSet.id);
+            IPBox.IntValue = Convert.ToInt32(CurrentSensorControl.SensorSet.id);
 
             var sensorStatus = checkSensorStatusById((byte)IPBox.IntValue);
             if (!sensorStatus)
             {
                 // The clearing below runs outside Invoke, so this path must be called on the UI
                 // thread.
-                CurrentSensorContorl.Status = false;
+                CurrentSensorControl.Status = false;
                 GZMSBox.SelectedIndex = -1;
                 CKCBBox.SelectedIndex = -1;
                 JCSCBox.SelectedIndex = -1;
@@ -388,64 +388,64 @@ namespace PointLaserUserSoftware
                 BCBox.SelectedIndex = handleQueryBcParam(IPBox.IntValue);
                 XPXZBox.SelectedIndex = handleQueryXpszParam(IPBox.IntValue);
                 SCXZBox.SelectedIndex = handleQueryScxzParam(IPBox.IntValue);
-                uiComboBox2.SelectedIndex = CurrentSensorContorl.SensorSet.lc_value;
+                uiComboBox2.SelectedIndex = CurrentSensorControl.SensorSet.lc_value;
                 //边沿值
-                if (CurrentSensorContorl.SensorSet.span <= YCBox.Minimum)
+                if (CurrentSensorControl.SensorSet.span <= YCBox.Minimum)
                 {
-                    YCBox.Minimum = CurrentSensorContorl.SensorSet.lc_value >= 5 ? 0.2 : 0.02;
-                        YCBox.Maximum = CurrentSensorContorl.SensorSet.span;
+                    YCBox.Minimum = CurrentSensorControl.SensorSet.lc_value >= 5 ? 0.2 : 0.02;
+                        YCBox.Maximum = CurrentSensorControl.SensorSet.span;
 
                 }
                 else
                 {
-                    YCBox.Maximum = CurrentSensorContorl.SensorSet.span;
-                    YCBox.Minimum = CurrentSensorContorl.SensorSet.lc_value >= 5 ? 0.2 : 0.02;
+                    YCBox.Maximum = CurrentSensorControl.SensorSet.span;
+                    YCBox.Minimum = CurrentSensorControl.SensorSet.lc_value >= 5 ? 0.2 : 0.02;
                 }
 
                     //零点值
-                    if (CurrentSensorContorl.SensorSet.endVal / 100 <= ZEROBox.Minimum)
+                    if (CurrentSensorControl.SensorSet.endVal / 100 <= ZEROBox.Minimum)
                     {
-                        ZEROBox.Minimum = CurrentSensorContorl.SensorSet.startVal / 100;
-                        ZEROBox.Maximum = CurrentSensorContorl.SensorSet.endVal / 100;
+                        ZEROBox.Minimum = CurrentSensorControl.SensorSet.startVal / 100;
+                        ZEROBox.Maximum = CurrentSensorControl.SensorSet.endVal / 100;
 
                     }
                     else
                     {
-                        ZEROBox.Maximum = CurrentSensorContorl.SensorSet.endVal / 100;
-                        ZEROBox.Minimum = CurrentSensorContorl.SensorSet.startVal / 100;
+                        ZEROBox.Maximum = CurrentSensorControl.SensorSet.endVal / 100;
+                        ZEROBox.Minimum = CurrentSensorControl.SensorSet.startVal / 100;
                     }
 
 
 
                     //上限值
-                    if (CurrentSensorContorl.SensorSet.endVal / 100 <= UPLIMITBox.Minimum)
+                    if (CurrentSensorControl.SensorSet.endVal / 100 <= UPLIMITBox.Minimum)
                     {
-                        UPLIMITBox.Minimum = CurrentSensorContorl.SensorSet.startVal / 100;
-                        UPLIMITBox.Maximum = CurrentSensorContorl.SensorSet.endVal / 100;
+                        UPLIMITBox.Minimum = CurrentSensorControl.SensorSet.startVal / 100;
+                        UPLIMITBox.Maximum = CurrentSensorControl.SensorSet.endVal / 100;
 
                     }
                     else
                     {
-                        UPLIMITBox.Maximum = CurrentSensorContorl.SensorSet.endVal / 100;
-                        UPLIMITBox.Minimum = CurrentSensorContorl.SensorSet.startVal / 100;
+                        UPLIMITBox.Maximum = CurrentSensorControl.SensorSet.endVal / 100;
+                        UPLIMITBox.Minimum = CurrentSensorControl.SensorSet.startVal / 100;
                     }
                     //下限值
-                    if (CurrentSensorContorl.SensorSet.endVal / 100 <= LOWERLIMITBox.Minimum)
+                    if (CurrentSensorControl.SensorSet.endVal / 100 <= LOWERLIMITBox.Minimum)
                     {
-                        LOWERLIMITBox.Minimum = CurrentSensorContorl.SensorSet.startVal / 100;
-                        LOWERLIMITBox.Maximum = CurrentSensorContorl.SensorSet.endVal / 100;
+                        LOWERLIMITBox.Minimum = CurrentSensorControl.SensorSet.startVal / 100;
+                        LOWERLIMITBox.Maximum = CurrentSensorControl.SensorSet.endVal / 100;
 
                     }
                     else
                     {
-                        LOWERLIMITBox.Maximum = CurrentSensorContorl.SensorSet.endVal / 100;
-                        LOWERLIMITBox.Minimum = CurrentSensorContorl.SensorSet.startVal / 100;
+                        LOWERLIMITBox.Maximum = CurrentSensorControl.SensorSet.endVal / 100;
+                        LOWERLIMITBox.Minimum = CurrentSensorControl.SensorSet.startVal / 100;
                     }
                 RangeSet();
-                YCBox.DoubleValue = (double)CurrentSensorContorl.SensorSet.yc_value / CurrentSensorContorl.SensorSet.dividend;
-                ZEROBox.DoubleValue = (double)CurrentSensorContorl.SensorSet.zero_value / CurrentSensorContorl.SensorSet.dividend;
-                UPLIMITBox.DoubleValue = (double)CurrentSensorContorl.SensorSet.up_limit_value / CurrentSensorContorl.SensorSet.dividend;
-                LOWERLIMITBox.DoubleValue = (double)CurrentSensorContorl.SensorSet.lower_limit_value / CurrentSensorContorl.SensorSet.dividend;
+                YCBox.DoubleValue = (double)CurrentSensorControl.SensorSet.yc_value / CurrentSensorControl.SensorSet.dividend;
+                ZEROBox.DoubleValue = (double)CurrentSensorControl.SensorSet.zero_value / CurrentSensorControl.SensorSet.dividend;
+                UPLIMITBox.DoubleValue = (double)CurrentSensorControl.SensorSet.up_limit_value / CurrentSensorControl.SensorSet.dividend;
+                LOWERLIMITBox.DoubleValue = (double)CurrentSensorControl.SensorSet.lower_limit_value / CurrentSensorControl.SensorSet.dividend;
             }));
                
         }
@@ -580,7 +580,7 @@ namespace PointLaserUserSoftware
         /// </summary>
         private void uiComboBox1_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (CurrentSensorContorl.SensorSet == null)
+            if (CurrentSensorControl.SensorSet == null)
             {
                 return;
             }
@@ -628,7 +628,7 @@ namespace PointLaserUserSoftware
         /// </summary>
         private void CKCBBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (CurrentSensorContorl.SensorSet == null)
+            if (CurrentSensorControl.SensorSet == null)
             {
                 return;
             }
@@ -669,7 +669,7 @@ namespace PointLaserUserSoftware
         {
 
 
-            if (CurrentSensorContorl.SensorSet == null)
+            if (CurrentSensorControl.SensorSet == null)
             {
                 return;
             }
@@ -727,7 +727,7 @@ namespace PointLaserUserSoftware
         /// </summary>
         private void WBSRBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (CurrentSensorContorl.SensorSet == null)
+            if (CurrentSensorControl.SensorSet == null)
             {
                 return;
             }
@@ -787,7 +787,7 @@ namespace PointLaserUserSoftware
         /// </summary>
         private void SCDSBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (CurrentSensorContorl.SensorSet == null)
+            if (CurrentSensorControl.SensorSet == null)
             {
                 return;
             }
@@ -848,7 +848,7 @@ namespace PointLaserUserSoftware
         /// </summary>
         private void TIMERBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (CurrentSensorContorl.SensorSet == null)
+            if (CurrentSensorControl.SensorSet == null)
             {
                 return;
             }
@@ -942,7 +942,7 @@ namespace PointLaserUserSoftware
         /// </summary>
         private void XSMSBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (CurrentSensorContorl.SensorSet == null)
+            if (CurrentSensorControl.SensorSet == null)
             {
                 return;
             }
@@ -999,8 +999,8 @@ namespace PointLaserUserSoftware
             {
                 if (XSMSBox.SelectedItem.ToString() == "偏移" || XSMSBox.SelectedItem.ToString() == "距离")
                 {
-                    ZEROBox.DoubleValue = (CurrentSensorContorl.SensorSet.startVal + CurrentSensorContorl.SensorSet.endVal) / 200;
-                    CurrentSensorContorl.SensorSet.zero_value = (int)(ZEROBox.DoubleValue * CurrentSensorContorl.SensorSet.dividend);
+                    ZEROBox.DoubleValue = (CurrentSensorControl.SensorSet.startVal + CurrentSensorControl.SensorSet.endVal) / 200;
+                    CurrentSensorControl.SensorSet.zero_value = (int)(ZEROBox.DoubleValue * CurrentSensorControl.SensorSet.dividend);
                 }
             }
         }
@@ -1010,7 +1010,7 @@ namespace PointLaserUserSoftware
         /// </summary>
         private void BCBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (CurrentSensorContorl.SensorSet == null)
+            if (CurrentSensorControl.SensorSet == null)
             {
                 return;
             }
@@ -1057,7 +1057,7 @@ namespace PointLaserUserSoftware
         /// </summary>
         private void XPXZBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (CurrentSensorContorl.SensorSet == null)
+            if (CurrentSensorControl.SensorSet == null)
             {
                 return;
             }

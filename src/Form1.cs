@@ -27,7 +27,7 @@ namespace PointLaserUserSoftware
         private double d1;
         private double d2;
         private double tempUP;
-        public SensorControl CurrentSensorContorl;
+        public SensorControl CurrentSensorControl;
         private bool timeOut;
 
         private IContainer components;
@@ -387,10 +387,10 @@ namespace PointLaserUserSoftware
             RunToControl(false);
             // Raw register values become millimetres by dividing by dividend. With dividend 100, a
             // raw 12345 becomes 123.45.
-            YCBox.DoubleValue = CurrentSensorContorl.SensorSet.yc_value / (double)CurrentSensorContorl.SensorSet.dividend;
-            UPLIMITBox.DoubleValue = CurrentSensorContorl.SensorSet.up_limit_value / (double)CurrentSensorContorl.SensorSet.dividend;
-            LOWERLIMITBox.DoubleValue = CurrentSensorContorl.SensorSet.lower_limit_value / (double)CurrentSensorContorl.SensorSet.dividend;
-            IPBox.IntValue = CurrentSensorContorl.SensorSet.id;
+            YCBox.DoubleValue = CurrentSensorControl.SensorSet.yc_value / (double)CurrentSensorControl.SensorSet.dividend;
+            UPLIMITBox.DoubleValue = CurrentSensorControl.SensorSet.up_limit_value / (double)CurrentSensorControl.SensorSet.dividend;
+            LOWERLIMITBox.DoubleValue = CurrentSensorControl.SensorSet.lower_limit_value / (double)CurrentSensorControl.SensorSet.dividend;
+            IPBox.IntValue = CurrentSensorControl.SensorSet.id;
 
             // The polling loop runs off the UI thread until run is cleared by the stop button. Each
             // pass is awaited, so one pass over the sensors ends before the next begins.
