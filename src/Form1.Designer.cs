@@ -280,7 +280,7 @@ namespace PointLaserUserSoftware
             this.GZMSBox.Location = new System.Drawing.Point(125, 228);
             this.GZMSBox.Size = new System.Drawing.Size(180, 28);
             this.GZMSBox.Name = "GZMSBox";
-            this.GZMSBox.SelectedIndexChanged += new System.EventHandler(this.uiComboBox1_SelectedIndexChanged);
+            this.GZMSBox.SelectedIndexChanged += new System.EventHandler(this.GZMSBox_SelectedIndexChanged);
             // uiLabel2
             //
             this.uiLabel2.Location = new System.Drawing.Point(10, 266);
@@ -490,7 +490,7 @@ namespace PointLaserUserSoftware
             this.uiComboBox1.Location = new System.Drawing.Point(125, 738);
             this.uiComboBox1.Size = new System.Drawing.Size(180, 28);
             this.uiComboBox1.Name = "uiComboBox1";
-            this.uiComboBox1.SelectedIndexChanged += new System.EventHandler(this.uiComboBox1_SelectedIndexChanged_1);
+            this.uiComboBox1.SelectedIndexChanged += new System.EventHandler(this.uiComboBox1_SelectedIndexChanged);
             // ChartPanel
             //
             this.ChartPanel.Dock = System.Windows.Forms.DockStyle.Fill;

@@ -207,24 +207,24 @@ namespace PointLaserUserSoftware
         /// both bytes arrive and at least one is nonzero: [00 00] counts as offline, [00 01] as
         /// online.
         /// </summary>
-        private bool checkSensorStatusById(byte intValue)
+        private bool checkSensorStatusById(byte sensorId)
         {
             bool readTimeout = false;
             byte[] resByte;
             bool allZeros = true;  // 添加标志检测所有数据是否为0
             
             // 清空缓冲区
-            PrepareForSensorQuery(intValue);
+            PrepareForSensorQuery(sensorId);
             
             // 构建日志记录
             var logBuilder = new StringBuilder();
             var startTime = DateTime.Now;
-            logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 开始查询传感器ID: {intValue}");
+            logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 开始查询传感器ID: {sensorId}");
             
             // 发送查询命令
-            if (!SendQueryCommandById(1, 1, intValue))
+            if (!SendQueryCommandById(1, 1, sensorId))
             {
-                logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 查询命令发送失败，传感器ID: {intValue}");
+                logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 查询命令发送失败，传感器ID: {sensorId}");
                 run = false;
                 RunToControl(true);
                 return false;
@@ -249,7 +249,7 @@ namespace PointLaserUserSoftware
             if (timeOut)
             {
                         readTimeout = true;
-                        logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 读取超时，字节位置: {i}，传感器ID: {intValue}");
+                        logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 读取超时，字节位置: {i}，传感器ID: {sensorId}");
                         return;
                     }
                     resByte[i] = byteRead;
@@ -270,7 +270,7 @@ namespace PointLaserUserSoftware
             
             // 记录接收到的数据
             string byteString = BitConverter.ToString(resByte).Replace("-", " ");
-            logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 传感器ID: {intValue} 接收完成，数据: [{byteString}]");
+            logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 传感器ID: {sensorId} 接收完成，数据: [{byteString}]");
             logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 接收耗时: {receiveTime.TotalMilliseconds:F2}ms, 总查询耗时: {totalTime.TotalMilliseconds:F2}ms");
             
             // 检查是否读取到超时或所有数据为0
@@ -292,15 +292,15 @@ namespace PointLaserUserSoftware
         /// waits at most 300 ms, so a silent sensor costs about 200 ms in PrepareForSensorQuery
         /// plus 300 ms of reading.
         /// </summary>
-        private async Task<bool> CheckSensorStatusByIdAsync(byte intValue)
+        private async Task<bool> CheckSensorStatusByIdAsync(byte sensorId)
         {
             // 清空缓冲区
-            PrepareForSensorQuery(intValue);
+            PrepareForSensorQuery(sensorId);
             
             // 构建日志记录
             var logBuilder = new StringBuilder();
             var startTime = DateTime.Now;
-            logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 开始查询传感器ID: {intValue}");
+            logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 开始查询传感器ID: {sensorId}");
             
             // 发送查询命令
             bool commandSent = false;
@@ -308,12 +308,12 @@ namespace PointLaserUserSoftware
             // orders the two.
             await Task.Run(() => 
             {
-                commandSent = SendQueryCommandById(1, 1, intValue);
+                commandSent = SendQueryCommandById(1, 1, sensorId);
             });
             
             if (!commandSent)
             {
-                logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 查询命令发送失败，传感器ID: {intValue}");
+                logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 查询命令发送失败，传感器ID: {sensorId}");
                 
                 // 在UI线程上恢复控件状态
                 bool isInvokeRequired = this.InvokeRequired;
@@ -368,7 +368,7 @@ namespace PointLaserUserSoftware
                         // A timeout on any byte ends the loop, and the method then reports the
                         // sensor offline.
                         readTimeout = true;
-                        logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 读取超时，字节位置: {i}，传感器ID: {intValue}");
+                        logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 读取超时，字节位置: {i}，传感器ID: {sensorId}");
                         return;
                     }
                     catch (Exception ex)
@@ -404,19 +404,19 @@ namespace PointLaserUserSoftware
             
             // 记录接收到的数据
             string byteString = BitConverter.ToString(resByte).Replace("-", " ");
-            logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 传感器ID: {intValue} 接收完成，数据: [{byteString}]");
+            logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 传感器ID: {sensorId} 接收完成，数据: [{byteString}]");
             logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 接收耗时: {receiveTime.TotalMilliseconds:F2}ms, " +
                 $"总查询耗时: {totalTime.TotalMilliseconds:F2}ms");
             
             // 检查接收数据是否有效
             if (readTimeout || allZeros)
             {
-                logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 传感器ID: {intValue} 查询失败，" +
+                logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 传感器ID: {sensorId} 查询失败，" +
                     $"原因: {(readTimeout ? "超时" : "接收到全0数据")}");
                 return false;
             }
             
-            logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 传感器ID: {intValue} 查询成功");
+            logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 传感器ID: {sensorId} 查询成功");
             return true;
         }
         
@@ -871,7 +871,7 @@ namespace PointLaserUserSoftware
             };
             return res;
         }
-        private int handleQueryXpszParam(int id)
+        private int handleQueryXpxzParam(int id)
         {
             if (!SendQueryCommandById(0x0A, 0x01, (byte)id))
             {
@@ -1000,7 +1000,7 @@ namespace PointLaserUserSoftware
             {
                 // Thresholds are sent as integers scaled by dividend, and the cast truncates
                 // toward zero: 12.345 with dividend 100 becomes 1234.
-                var y = PortDataUtil.IntToByte((int)(LOWERLIMITBox.DoubleValue * CurrentSensorControl.SensorSet.dividend));
+                var val = PortDataUtil.IntToByte((int)(LOWERLIMITBox.DoubleValue * CurrentSensorControl.SensorSet.dividend));
                 // The frame writes two registers from 0x000D with a byte count of 4. Byte 0 is
                 // replaced by the sensor address and bytes 7 to 10 by the value.
                 byte[] sendData = new byte[] { 0x00, 0x10, 0x00, 0x0D, 0x00, 0x02, 0x04, 0x00, 0x00, 0x00, 0x00 };
@@ -1009,10 +1009,10 @@ namespace PointLaserUserSoftware
                 sendData[0] = CurrentSensorControl.SensorSet.id;
                 
                 // 数据格式，高位在前，低位在后
-                sendData[7] = y[3];  // 最高字节放在第8个字节
-                sendData[8] = y[2];
-                sendData[9] = y[1];
-                sendData[10] = y[0];  // 最低字节放在第11个字节
+                sendData[7] = val[3];  // 最高字节放在第8个字节
+                sendData[8] = val[2];
+                sendData[9] = val[1];
+                sendData[10] = val[0];  // 最低字节放在第11个字节
 
                 if (SendData(PortDataUtil.GenerateCRC(sendData)))
                 {
@@ -1062,28 +1062,28 @@ namespace PointLaserUserSoftware
             }
             else
             {
-                var y = PortDataUtil.IntToByte((int)(UPLIMITBox.DoubleValue * CurrentSensorControl.SensorSet.dividend));
+                var val = PortDataUtil.IntToByte((int)(UPLIMITBox.DoubleValue * CurrentSensorControl.SensorSet.dividend));
                 // This is the same frame layout as the lower limit, but at register 0x000C.
-                byte[] indata = new byte[] { 0x00, 0x10, 0x00, 0x0C, 0x00, 0x02, 0x04, 0x00, 0x00, 0x00, 0x00 };
+                byte[] sendData = new byte[] { 0x00, 0x10, 0x00, 0x0C, 0x00, 0x02, 0x04, 0x00, 0x00, 0x00, 0x00 };
                 
                 // 设置传感器ID
-                indata[0] = CurrentSensorControl.SensorSet.id;
+                sendData[0] = CurrentSensorControl.SensorSet.id;
                 
                 // 数据格式，高位在前，低位在后
-                indata[7] = y[3];  // 最高字节放在第8个字节
-                indata[8] = y[2];
-                indata[9] = y[1];
-                indata[10] = y[0];  // 最低字节放在第11个字节
+                sendData[7] = val[3];  // 最高字节放在第8个字节
+                sendData[8] = val[2];
+                sendData[9] = val[1];
+                sendData[10] = val[0];  // 最低字节放在第11个字节
 
 
 
 
-                if (SendData(PortDataUtil.GenerateCRC(indata)))
+                if (SendData(PortDataUtil.GenerateCRC(sendData)))
                 {
-                    byte[] outdata = new byte[] { 0x00, 0x10, 0x00, 0x0C, 0x00, 0x02 };
-                    outdata[0] = CurrentSensorControl.SensorSet.id;
+                    byte[] res = new byte[] { 0x00, 0x10, 0x00, 0x0C, 0x00, 0x02 };
+                    res[0] = CurrentSensorControl.SensorSet.id;
 
-                    if (ValidateResByte(PortDataUtil.GenerateCRC(outdata)))
+                    if (ValidateResByte(PortDataUtil.GenerateCRC(res)))
                     {
                         CurrentSensorControl.SensorSet.up_limit_value = (int)(UPLIMITBox.DoubleValue * CurrentSensorControl.SensorSet.dividend);
                         
@@ -1115,9 +1115,9 @@ namespace PointLaserUserSoftware
         {
             // This writes the single value 0x0001 to register 0x000B (one register, two data
             // bytes). The address byte at index 0 is overwritten just below.
-            byte[] indata = new byte[] { 0x00, 0x10, 0x00, 0x0B, 0x00, 0x01, 0x02, 0x00, 0x01 };
-            indata[0] = CurrentSensorControl.SensorSet.id;
-            if (!SendData(PortDataUtil.GenerateCRC(indata)))
+            byte[] queryByteData = new byte[] { 0x00, 0x10, 0x00, 0x0B, 0x00, 0x01, 0x02, 0x00, 0x01 };
+            queryByteData[0] = CurrentSensorControl.SensorSet.id;
+            if (!SendData(PortDataUtil.GenerateCRC(queryByteData)))
             {
                 //数据发送失败
                 return;
@@ -1125,9 +1125,9 @@ namespace PointLaserUserSoftware
 
             // The write is accepted only if the reply echoes address, function, register and count
             // with a matching CRC.
-            byte[] b = new byte[] { 0x00, 0x10, 0x00, 0x0B, 0x00, 0x01 };
-            b[0] = CurrentSensorControl.SensorSet.id;
-            if (!ValidateResByte(PortDataUtil.GenerateCRC(b)))
+            byte[] queryResData = new byte[] { 0x00, 0x10, 0x00, 0x0B, 0x00, 0x01 };
+            queryResData[0] = CurrentSensorControl.SensorSet.id;
+            if (!ValidateResByte(PortDataUtil.GenerateCRC(queryResData)))
             {
                 return;
             }
@@ -1136,9 +1136,9 @@ namespace PointLaserUserSoftware
 
             // This reads back two registers from 0x000B with function 0x04. The reply is taken as
             // exactly 9 bytes: address, function, byte count, four data bytes and a two-byte CRC.
-            byte[] testdata = new byte[] { 0x00, 0x04, 0x00, 0x0B, 0x00, 0x02 };
-            testdata[0] = CurrentSensorControl.SensorSet.id;
-            if (!SendData(PortDataUtil.GenerateCRC(testdata)))
+            byte[] queryData = new byte[] { 0x00, 0x04, 0x00, 0x0B, 0x00, 0x02 };
+            queryData[0] = CurrentSensorControl.SensorSet.id;
+            if (!SendData(PortDataUtil.GenerateCRC(queryData)))
             {
                 //数据发送失败
                 return;
@@ -1148,13 +1148,13 @@ namespace PointLaserUserSoftware
             // reply is never parsed.
             for (int i = 0; i < resByte.Length; i++)
             {
-                byte res = ReadPortData();
+                byte reByte = ReadPortData();
                 if (timeOut)
                 {
                     ShowMessage("此传感器断连！");
                     return;
                 }
-                resByte[i] = res;
+                resByte[i] = reByte;
             }
 
             // On a CRC mismatch the stored zero value and ZEROBox keep their previous contents.

@@ -270,7 +270,7 @@ namespace PointLaserUserSoftware
                 TIMERBox.SelectedIndex = handleQueryTimeValueParam(sensorsetId);
                 XSMSBox.SelectedIndex = handleQueryXsmsParam(sensorsetId);
                 BCBox.SelectedIndex = handleQueryBcParam(sensorsetId);
-                XPXZBox.SelectedIndex = handleQueryXpszParam(sensorsetId);
+                XPXZBox.SelectedIndex = handleQueryXpxzParam(sensorsetId);
                 SCXZBox.SelectedIndex = handleQueryScxzParam(sensorsetId);
                 // lc_value is used directly as an item index, so it must lie within uiComboBox2's
                 // item range.
@@ -386,7 +386,7 @@ namespace PointLaserUserSoftware
                 TIMERBox.SelectedIndex = handleQueryTimeValueParam(IPBox.IntValue);
                 XSMSBox.SelectedIndex = handleQueryXsmsParam(IPBox.IntValue);
                 BCBox.SelectedIndex = handleQueryBcParam(IPBox.IntValue);
-                XPXZBox.SelectedIndex = handleQueryXpszParam(IPBox.IntValue);
+                XPXZBox.SelectedIndex = handleQueryXpxzParam(IPBox.IntValue);
                 SCXZBox.SelectedIndex = handleQueryScxzParam(IPBox.IntValue);
                 uiComboBox2.SelectedIndex = CurrentSensorControl.SensorSet.lc_value;
                 //边沿值
@@ -556,10 +556,10 @@ namespace PointLaserUserSoftware
         /// This is the same as SendQueryCommand, but it is addressed to the given id, so a sensor
         /// other than the one in IPBox can be queried.
         /// </summary>
-        public bool SendQueryCommandById(byte registerAddr, byte registerCount, byte intValue)
+        public bool SendQueryCommandById(byte registerAddr, byte registerCount, byte sensorId)
         {
             List<byte> command = new List<byte>();
-            command.Add(intValue);
+            command.Add(sensorId);
             command.Add((byte)0x04);
             command.Add((byte)0x00); // 地址高位
             command.Add(registerAddr); // 地址低位
@@ -578,7 +578,7 @@ namespace PointLaserUserSoftware
         /// <summary>
         /// 光照模式下发
         /// </summary>
-        private void uiComboBox1_SelectedIndexChanged(object sender, EventArgs e)
+        private void GZMSBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (CurrentSensorControl.SensorSet == null)
             {

@@ -789,7 +789,7 @@ namespace PointLaserUserSoftware
         }
 
 
-        private void uiComboBox1_SelectedIndexChanged_1(object sender, EventArgs e)
+        private void uiComboBox1_SelectedIndexChanged(object sender, EventArgs e)
         {                 
             foreach (SensorControl c in flowLayoutPanel1.Controls)
             {
