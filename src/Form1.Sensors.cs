@@ -29,10 +29,6 @@ namespace PointLaserUserSoftware
         {
             RunToControl(false);//禁用或启用控件
 
-            // 记录点击时间和当前查询状态
-            var clickTime = DateTime.Now;
-            var timeSinceLastQuery = clickTime - _lastQueryTime;
-            
             // 查询状态锁定检查
             lock(_queryLock)
             {
@@ -55,8 +51,7 @@ namespace PointLaserUserSoftware
                 this.uiButton5.Enabled = false;
                 
                 // 确保串口已正确处理
-                bool connectionValid = ValidateSerialPort();
-                if (!connectionValid)
+                if (!ValidateSerialPort())
                 {
                     MessageBox.Show("串口验证失败，无法执行查询。", "验证失败", 
                         MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -316,8 +311,7 @@ namespace PointLaserUserSoftware
                 logBuilder.AppendLine($"[{DateTime.Now.ToString("HH:mm:ss.fff")}] 查询命令发送失败，传感器ID: {sensorId}");
                 
                 // 在UI线程上恢复控件状态
-                bool isInvokeRequired = this.InvokeRequired;
-                if (isInvokeRequired)
+                if (this.InvokeRequired)
                     this.BeginInvoke(new Action(() => {
                         run = false;
                         RunToControl(true);

@@ -6,15 +6,11 @@ using ScottPlot.Plottables;
 using Sunny.UI;
 using System;
 using System.Collections.Generic;
-using System.Data.SqlTypes;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
-using System.Security.Policy;
 using System.Threading;
 using System.Windows.Forms;
-using System.IO.Pipes;
-using static OfficeOpenXml.ExcelErrorValue;
 
 namespace PointLaserUserSoftware
 {

@@ -13,7 +13,6 @@ using System.IO.Ports;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using static System.Windows.Forms.VisualStyles.VisualStyleElement.Window;
 
 namespace PointLaserUserSoftware
 {
@@ -167,8 +166,6 @@ namespace PointLaserUserSoftware
                     return;
                 }
 
-                TimeSpan span = TimeSpan.FromSeconds(x);
-
                 // X values are OLE Automation dates, because the series are plotted against
                 // DateTime. They are converted back here for the readout.
                 DateTime dataTime = DateTime.FromOADate(mouseCoordinates.X);
@@ -278,7 +275,6 @@ namespace PointLaserUserSoftware
 
         private void Plot_MouseWheel(object sender, MouseEventArgs e)
         {
-            Coordinates mouseLoc = plot.Plot.GetCoordinates(e.X, e.Y);
             double scaleFactor = e.Delta > 0 ? 0.8 : 1.2;
             // The Y fraction is 1, so only the time axis zooms. The wheel direction picks 0.8 or
             // 1.2.
@@ -575,7 +571,7 @@ namespace PointLaserUserSoftware
                                     // at 100 ms it shows the last 6 seconds.
                                     double span = (60 * (timeSpan / 1000.0));
                                     double x2 = DateTime.Now.ToOADate();
-                                    double x1 = DateTime.Now.AddSeconds(-span).ToOADate(); ;
+                                    double x1 = DateTime.Now.AddSeconds(-span).ToOADate();
 
                                     plot.Plot.Axes.SetLimitsX(x1, x2);
                                 }
