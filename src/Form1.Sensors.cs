@@ -606,9 +606,7 @@ namespace PointLaserUserSoftware
                 }
             }));
 
-            var x = (int)resByte[6];
-
-            int res = x switch
+            return resByte[6] switch
             {
                 0x00 => 0,
                 0x01 => 1,
@@ -616,7 +614,6 @@ namespace PointLaserUserSoftware
                 0x03 => 3,
                 _ => 0
             };
-            return res;
         }
         /// <summary>
         /// Same pattern: a timeout stops the read early. Unread bytes stay 0, so a lost reply also
@@ -643,9 +640,7 @@ namespace PointLaserUserSoftware
                     resByte[a] = b;
                 }
             }));
-            var y = resByte[6];
-
-            int res = y switch
+            return resByte[6] switch
             {
                 0x00 => 0,
                 0x01 => 1,
@@ -653,7 +648,6 @@ namespace PointLaserUserSoftware
                 0x03 => 3,
                 _ => 0
             };
-            return res;
         }
         private int handleQueryJcscParam(int id)
         {
@@ -676,9 +670,7 @@ namespace PointLaserUserSoftware
                     resByte[a] = b;
                 }
             }));
-            var y = resByte[6];
-
-            int res = y switch
+            return resByte[6] switch
             {
                 0x00 => 0,
                 0x01 => 1,
@@ -686,7 +678,6 @@ namespace PointLaserUserSoftware
                 0x03 => 3,
                 _ => 0
             };
-            return res;
         }
         /// <summary>
         /// No request is made; always returns 0.
@@ -728,9 +719,7 @@ namespace PointLaserUserSoftware
                     resByte[a] = b;
                 }
             }));
-            var y = resByte[6];
-
-            int res = y switch
+            return resByte[6] switch
             {
                 0x00 => 0,
                 0x01 => 1,
@@ -738,7 +727,6 @@ namespace PointLaserUserSoftware
                 0x03 => 3,
                 _ => 0
             };
-            return res;
         }
         private int handleQueryScdsParam(int id)
         {
@@ -761,9 +749,7 @@ namespace PointLaserUserSoftware
                     resByte[a] = b;
                 }
             }));
-            var y = resByte[6];
-
-            int res = y switch
+            return resByte[6] switch
             {
                 0x00 => 0,
                 0x01 => 1,
@@ -771,7 +757,6 @@ namespace PointLaserUserSoftware
                 0x03 => 3,
                 _ => 0
             };
-            return res;
         }
         private int handleQueryTimeValueParam(int id)
         {
@@ -796,8 +781,7 @@ namespace PointLaserUserSoftware
             }));
 
             // Byte 6 holds the delay's index in TIMERBox's nine entries.
-            int res = resByte[6] <= 0x08 ? resByte[6] : 0;
-            return res;
+            return resByte[6] <= 0x08 ? resByte[6] : 0;
         }
         private int handleQueryXsmsParam(int id)
         {
@@ -820,9 +804,7 @@ namespace PointLaserUserSoftware
                     resByte[a] = b;
                 }
             }));
-            var y = resByte[6];
-
-            int res = y switch
+            return resByte[6] switch
             {
                 0x00 => 0,
                 0x01 => 1,
@@ -830,7 +812,6 @@ namespace PointLaserUserSoftware
                 0x03 => 3,
                 _ => 0
             };
-            return res;
         }
         private int handleQueryBcParam(int id)
         {
@@ -853,9 +834,7 @@ namespace PointLaserUserSoftware
                     resByte[a] = b;
                 }
             }));
-            var y = resByte[6];
-
-            int res = y switch
+            return resByte[6] switch
             {
                 0x00 => 0,
                 0x01 => 1,
@@ -863,7 +842,6 @@ namespace PointLaserUserSoftware
                 0x03 => 3,
                 _ => 0
             };
-            return res;
         }
         private int handleQueryXpxzParam(int id)
         {
@@ -886,9 +864,7 @@ namespace PointLaserUserSoftware
                     resByte[a] = b;
                 }
             }));
-            var y = resByte[6];
-
-            int res = y switch
+            return resByte[6] switch
             {
                 0x00 => 0,
                 0x01 => 1,
@@ -896,7 +872,6 @@ namespace PointLaserUserSoftware
                 0x03 => 3,
                 _ => 0
             };
-            return res;
         }
         /// <summary>
         /// No request is made; always returns 0.
