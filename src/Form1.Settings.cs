@@ -24,9 +24,7 @@ namespace PointLaserUserSoftware
             var queryByteData = new byte[] { 0x00, 0x10, 0x00, 0x0B, 0x00, 0x01, 0x02, 0x00, 0x00 };
             queryByteData[0] = CurrentSensorControl.SensorSet.id;
 
-            var portSendBool = SendData(PortDataUtil.GenerateCRC(queryByteData));
-
-            if (!portSendBool)
+            if (!SendData(PortDataUtil.GenerateCRC(queryByteData)))
             {
                 return;
             }
@@ -36,8 +34,7 @@ namespace PointLaserUserSoftware
             var queryResData = new byte[] { 0x00, 0x10, 0x00, 0x0B, 0x00, 0x01 };
             queryResData[0] = CurrentSensorControl.SensorSet.id;
             //先判断响应指令
-            var validateRes = ValidateResByte(PortDataUtil.GenerateCRC(queryResData));
-            if (!validateRes)
+            if (!ValidateResByte(PortDataUtil.GenerateCRC(queryResData)))
             {
                 return;
             }
@@ -45,9 +42,7 @@ namespace PointLaserUserSoftware
             //读取返回的值
             var queryData = new byte[] { 0x00, 0x04, 0x00, 0x0B, 0x00, 0x02 };
             queryData[0] = CurrentSensorControl.SensorSet.id;
-            var sendBool = SendData(PortDataUtil.GenerateCRC(queryData));
-
-            if (!sendBool)
+            if (!SendData(PortDataUtil.GenerateCRC(queryData)))
             {
                 return;
             }
@@ -71,9 +66,7 @@ namespace PointLaserUserSoftware
 
             // If the CRC check fails, neither the stored zero value nor the box changes, and no
             // message is shown.
-            var checkByte = PortDataUtil.CheckCRC(resByte);
-
-            if (checkByte)
+            if (PortDataUtil.CheckCRC(resByte))
             {
                 // The reply bytes are swapped before conversion, so on a little-endian machine
                 // BitConverter reads byte 5 as the high byte. With the layout id, 0x04, byte
@@ -113,14 +106,12 @@ namespace PointLaserUserSoftware
             queryByteData[9] = val[1];
             queryByteData[10] = val[0];
 
-            var portSendBool = SendData(PortDataUtil.GenerateCRC(queryByteData));
-            if (portSendBool)
+            if (SendData(PortDataUtil.GenerateCRC(queryByteData)))
             {
                 var queryResData = new byte[] { 0x00, 0x10, 0x00, 0x04, 0x00, 0x02 };
                 queryResData[0] = CurrentSensorControl.SensorSet.id;
                 //先判断响应指令
-                var validateRes = ValidateResByte(PortDataUtil.GenerateCRC(queryResData));
-                if (validateRes)
+                if (ValidateResByte(PortDataUtil.GenerateCRC(queryResData)))
                 {
                     // The stored value changes only after the sensor echoes the write. If the echo
                     // is rejected, the box is reset to the stored value instead.
@@ -141,9 +132,7 @@ namespace PointLaserUserSoftware
             var queryByteData = new byte[] { 0x00, 0x10, 0x00, 0x0F, 0x00, 0x01, 0x02, 0x00, 0x00 };
 
             queryByteData[0] = CurrentSensorControl.SensorSet.id;
-            var portSendBool = SendData(PortDataUtil.GenerateCRC(queryByteData));
-
-            if (!portSendBool)
+            if (!SendData(PortDataUtil.GenerateCRC(queryByteData)))
             {
                 return;
             }
@@ -151,9 +140,7 @@ namespace PointLaserUserSoftware
             var queryResData = new byte[] { 0x00, 0x10, 0x00, 0x0F, 0x00, 0x01 };
             queryResData[0] = CurrentSensorControl.SensorSet.id;
             //先判断响应指令
-            var portBool = ValidateResByte(PortDataUtil.GenerateCRC(queryResData));
-
-            if (portBool)
+            if (ValidateResByte(PortDataUtil.GenerateCRC(queryResData)))
             {
                 // 延时200ms
                 Thread.Sleep(200);
@@ -202,16 +189,12 @@ namespace PointLaserUserSoftware
             queryByteData[7] = valMsg[1];
             queryByteData[8] = valMsg[0];
 
-            var portSendBool = SendData(PortDataUtil.GenerateCRC(queryByteData));
-
-            if (portSendBool)
+            if (SendData(PortDataUtil.GenerateCRC(queryByteData)))
             {
                 var queryResData = new byte[] { 0x00, 0x10, 0x00, 0x10, 0x00, 0x01 };
                 queryResData[0] = CurrentSensorControl.SensorSet.id;
                 //先判断响应指令
-                var portBool = ValidateResByte(PortDataUtil.GenerateCRC(queryResData));
-
-                if (portBool)
+                if (ValidateResByte(PortDataUtil.GenerateCRC(queryResData)))
                 {
                     // The id, name and plot legend move to the new id only after the sensor has
                     // confirmed the write.
@@ -235,8 +218,7 @@ namespace PointLaserUserSoftware
         /// </summary>
         private bool AssignmentCheckCurrentSensorSet(byte sensorsetId)
         {
-            var sensorStatus = checkSensorStatusById(sensorsetId);
-            if (!sensorStatus)
+            if (!checkSensorStatusById(sensorsetId))
             {
                 return false;
             }
@@ -349,8 +331,7 @@ namespace PointLaserUserSoftware
             // one clears every setting box when the sensor does not respond.
             IPBox.IntValue = Convert.ToInt32(CurrentSensorControl.SensorSet.id);
 
-            var sensorStatus = checkSensorStatusById((byte)IPBox.IntValue);
-            if (!sensorStatus)
+            if (!checkSensorStatusById((byte)IPBox.IntValue))
             {
                 // The clearing below runs outside Invoke, so this path must be called on the UI
                 // thread.
