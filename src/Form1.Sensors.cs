@@ -557,7 +557,7 @@ namespace PointLaserUserSoftware
                         // Exactly one control ends up selected: the first online sensor.
                         c.SensorSet.selected = (c.SensorSet.id == firstOnlineSensor.SensorSet.id);
                         c.SelectSensor();
-                        this.IPBox.IntValue = Convert.ToInt32(c.SensorSet.id);
+                        this.IPBox.IntValue = c.SensorSet.id;
                     }
                     
                     // 更新当前选中的传感器

@@ -144,7 +144,7 @@ namespace PointLaserUserSoftware
             {
                 // 延时200ms
                 Thread.Sleep(200);
-                CurrentSensorControl.SensorName = Convert.ToUInt16(CurrentSensorControl.SensorSet.id) + "号传感器";
+                CurrentSensorControl.SensorName = CurrentSensorControl.SensorSet.id + "号传感器";
 
                 Sensor_Click(CurrentSensorControl, true);
                
@@ -172,7 +172,7 @@ namespace PointLaserUserSoftware
                 if (sensorControl.SensorSet.id != CurrentSensorControl.SensorSet.id && sensorControl.SensorSet.id == IPBox.IntValue)
                 {
                     ShowMessage("当前id重复");
-                    IPBox.IntValue = (int)CurrentSensorControl.SensorSet.id;
+                    IPBox.IntValue = CurrentSensorControl.SensorSet.id;
                     return;
                 }
             }
@@ -199,12 +199,12 @@ namespace PointLaserUserSoftware
                     // The id, name and plot legend move to the new id only after the sensor has
                     // confirmed the write.
                     CurrentSensorControl.SensorSet.id = (byte)IPBox.IntValue;
-                    CurrentSensorControl.SensorName = Convert.ToUInt16(CurrentSensorControl.SensorSet.id) + "号传感器";
+                    CurrentSensorControl.SensorName = CurrentSensorControl.SensorSet.id + "号传感器";
                     CurrentSensorControl.scatter.LegendText = "No." + (CurrentSensorControl.SensorSet.id).ToString();
                 }
                 else
                 {
-                    IPBox.IntValue = (int)CurrentSensorControl.SensorSet.id;
+                    IPBox.IntValue = CurrentSensorControl.SensorSet.id;
                 }
                 ipBtn.Enabled = false;
             }
@@ -329,7 +329,7 @@ namespace PointLaserUserSoftware
             }
             // Like the overload that takes an id, this one puts the id into IPBox. Unlike it, this
             // one clears every setting box when the sensor does not respond.
-            IPBox.IntValue = Convert.ToInt32(CurrentSensorControl.SensorSet.id);
+            IPBox.IntValue = CurrentSensorControl.SensorSet.id;
 
             if (!checkSensorStatusById((byte)IPBox.IntValue))
             {
@@ -447,10 +447,10 @@ namespace PointLaserUserSoftware
             // the id in IPBox. One register with two data bytes gives 7 + 2 + 2 CRC = 11 bytes.
             List<byte> command = new List<byte>();
             command.Add((byte)IPBox.IntValue);
-            command.Add((byte)0x10); // 功能码
-            command.Add((byte)0x00); // 地址高位
+            command.Add(0x10); // 功能码
+            command.Add(0x00); // 地址高位
             command.Add(registerAddr); // 地址低位
-            command.Add((byte)0x00); // 寄存器数量高位
+            command.Add(0x00); // 寄存器数量高位
             command.Add(registerCount); // 寄存器数量低位
             command.Add(byteCount); // 字节数
 
@@ -514,10 +514,10 @@ namespace PointLaserUserSoftware
             // id in IPBox. The frame is always 8 bytes.
             List<byte> command = new List<byte>();
             command.Add((byte)IPBox.IntValue);
-            command.Add((byte)0x04);
-            command.Add((byte)0x00); // 地址高位
+            command.Add(0x04);
+            command.Add(0x00); // 地址高位
             command.Add(registerAddr); // 地址低位
-            command.Add((byte)0x00); // 寄存器数量高位
+            command.Add(0x00); // 寄存器数量高位
             command.Add(registerCount); // 寄存器数量低位
 
             byte[] commandBytes = command.ToArray();
@@ -537,10 +537,10 @@ namespace PointLaserUserSoftware
         {
             List<byte> command = new List<byte>();
             command.Add(sensorId);
-            command.Add((byte)0x04);
-            command.Add((byte)0x00); // 地址高位
+            command.Add(0x04);
+            command.Add(0x00); // 地址高位
             command.Add(registerAddr); // 地址低位
-            command.Add((byte)0x00); // 寄存器数量高位
+            command.Add(0x00); // 寄存器数量高位
             command.Add(registerCount); // 寄存器数量低位
 
             byte[] commandBytes = command.ToArray();
